@@ -1,0 +1,9 @@
+using UnityEngine;
+using TMPro;
+
+public class CoinsHistoryListElement : MonoBehaviour
+{
+    public TextMeshProUGUI dateText;
+    public TextMeshProUGUI amountText;
+    public TextMeshProUGUI typeText;
+}
