@@ -101,7 +101,7 @@ public class LoginManager : MonoBehaviour
         }
         LoginUIManager.loginUI.username = u;
         LoginUIManager.loginUI.currCoins = c;
-        PlayerPrefs.SetInt("currcoins", int.Parse(c));
+        PlayerPrefs.SetInt("currCoins", int.Parse(c));
         nm.gameObject.SetActive(true);
 
     }

@@ -126,9 +126,7 @@ public class LoginUIManager : MonoBehaviour
     // SET PASSWORD
     public void SetNewPassword()
     {
-        // Only the length before trimming is checked, so a password of only spaces is sent as an
-        // empty string.
-        if(newPasswordText.text.Length > 0)
+        if(newPasswordText.text.Trim().Length > 0)
         {
             SetInfo("Processing..!!");
             UserAPI.api.SetNewPassword(username,newPasswordText.text.Trim());
@@ -252,9 +250,8 @@ public class LoginUIManager : MonoBehaviour
         // remove
         if(c_index == v)
         {
-             // coins keeps its old value after a deselect, but CreateButton still blocks because
-             // c_index is not checked there. mp and gotiChallenge are checked instead.
              c_index = 0;
+             coins = 0;
             Debug.Log("REMOVE");
             coin_Buttons[v - 1].GetComponent<RectTransform>().localScale = new Vector3(1,1,1);
         }
@@ -330,10 +327,9 @@ public class LoginUIManager : MonoBehaviour
         if(customCoinsPanel.activeInHierarchy)
         {
             int temp;
-            // A failed parse leaves temp at 0, so invalid or zero input keeps the panel open. A
-            // negative number passes this check and becomes the stake.
+            // A failed parse leaves temp at 0, so invalid, zero or negative input keeps the panel open.
             int.TryParse(customCoinsText.text,out temp);
-            if(temp == 0)
+            if(temp <= 0)
             {
                 return;
             }

@@ -218,13 +218,13 @@ public class Networkmanager : MonoBehaviourPunCallbacks, IOnEventCallback
        
 
         waitingPanel.SetActive(true);
+        roomName = PhotonNetwork.CurrentRoom.Name;
 
         if (playersInRoom == 2)
         {
             gameStarted = true;
             PhotonNetwork.CurrentRoom.IsOpen = false;
             PhotonNetwork.CurrentRoom.IsVisible = false;
-            string roomName = PhotonNetwork.CurrentRoom.Name;
           
             gotiChallenge = int.Parse(roomName.Split('_')[1]);
             matchCoins = int.Parse(roomName.Split('_')[2]);
@@ -368,7 +368,7 @@ public class Networkmanager : MonoBehaviourPunCallbacks, IOnEventCallback
 
        
         object[] content = new object[] {pt,  output, goti_index };
-        RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.All };
+        RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.Others };
         PhotonNetwork.RaiseEvent(0, content, raiseEventOptions, new SendOptions { Reliability = true });
 
     }
@@ -397,7 +397,7 @@ public class Networkmanager : MonoBehaviourPunCallbacks, IOnEventCallback
     public void SendLastPlayerWonData(int c, byte l_pt)
     {
         object[] content = new object[] { c, l_pt };
-        RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.Others };
+        RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.All };
         PhotonNetwork.RaiseEvent(3, content, raiseEventOptions, new SendOptions { Reliability = true });
     }
 
@@ -422,7 +422,7 @@ public class Networkmanager : MonoBehaviourPunCallbacks, IOnEventCallback
        
         gameStarted = false;
         object[] content = new object[] { s};
-        RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.All };
+        RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.Others };
         PhotonNetwork.RaiseEvent(6, content, raiseEventOptions, new SendOptions { Reliability = true });
     }
 
@@ -444,7 +444,7 @@ public class Networkmanager : MonoBehaviourPunCallbacks, IOnEventCallback
     public void SendAutoMove(byte pt, byte v)
     {
         object[] content = new object[] {v,pt  };
-        RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.All };
+        RaiseEventOptions raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.Others };
         PhotonNetwork.RaiseEvent(9, content, raiseEventOptions, new SendOptions { Reliability = true });
     }
 
