@@ -1,7 +1,6 @@
 // Stand-in for the Photon cloud: a plain room server over TCP (rooms, lobby list, events, scene sync, instantiation).
-// Protocol (the same in stubs/Photon/PhotonNetwork.cs): each message is an int32 length and one tagged value, an
-// object[] whose first element is the message kind. Everything is handled under one lock, so all members of a room
-// see their messages in one order.
+// Protocol: stubs/Photon/Wire.cs, compiled into this program too. Everything is handled under one lock, so all
+// members of a room see their messages in one order.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,6 +8,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Photon.Pun;
 
 public static class RoomServer
 {
@@ -233,72 +233,6 @@ public static class RoomServer
         catch (Exception)
         {
             c.Tcp.Close();
-        }
-    }
-
-    // Tagged values: null, byte, short, int, long, bool, string, float, double and object[] come back as they went.
-    static class Wire
-    {
-        public static byte[] Frame(object[] msg)
-        {
-            var ms = new MemoryStream();
-            var w = new BinaryWriter(ms);
-            w.Write(0);
-            Write(w, msg);
-            w.Flush();
-            byte[] b = ms.ToArray();
-            BitConverter.TryWriteBytes(new Span<byte>(b, 0, 4), b.Length - 4);
-            return b;
-        }
-
-        public static object[] ReadFrame(BinaryReader r)
-        {
-            int n = r.ReadInt32();
-            var br = new BinaryReader(new MemoryStream(r.ReadBytes(n)));
-            return (object[])Read(br);
-        }
-
-        static void Write(BinaryWriter w, object v)
-        {
-            switch (v)
-            {
-                case null: w.Write((byte)0); break;
-                case byte b: w.Write((byte)1); w.Write(b); break;
-                case short s: w.Write((byte)2); w.Write(s); break;
-                case int i: w.Write((byte)3); w.Write(i); break;
-                case long l: w.Write((byte)4); w.Write(l); break;
-                case bool b: w.Write((byte)5); w.Write(b); break;
-                case string s: w.Write((byte)6); w.Write(s); break;
-                case float f: w.Write((byte)7); w.Write(f); break;
-                case double d: w.Write((byte)8); w.Write(d); break;
-                case object[] a:
-                    w.Write((byte)9);
-                    w.Write(a.Length);
-                    foreach (object x in a) Write(w, x);
-                    break;
-                default: throw new ArgumentException("can't send a " + v.GetType());
-            }
-        }
-
-        static object Read(BinaryReader r)
-        {
-            switch (r.ReadByte())
-            {
-                case 0: return null;
-                case 1: return r.ReadByte();
-                case 2: return r.ReadInt16();
-                case 3: return r.ReadInt32();
-                case 4: return r.ReadInt64();
-                case 5: return r.ReadBoolean();
-                case 6: return r.ReadString();
-                case 7: return r.ReadSingle();
-                case 8: return r.ReadDouble();
-                case 9:
-                    var a = new object[r.ReadInt32()];
-                    for (int i = 0; i < a.Length; i++) a[i] = Read(r);
-                    return a;
-                default: throw new InvalidDataException("bad tag");
-            }
         }
     }
 }

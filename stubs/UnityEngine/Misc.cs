@@ -11,7 +11,6 @@ namespace UnityEngine;
 public static class Time
 {
     public static float deltaTime { get; internal set; }
-    public static float time => (float)Runtime.now;
 }
 
 // Set by the host's Touch for one frame.
@@ -44,7 +43,6 @@ public static class Debug
 public enum NetworkReachability
 {
     NotReachable,
-    ReachableViaCarrierDataNetwork,
     ReachableViaLocalAreaNetwork
 }
 
@@ -81,7 +79,6 @@ public static class PlayerPrefs
 
     public static string GetString(string key, string defaultValue = "") => values.GetValueOrDefault(key) is string s ? s : defaultValue;
     public static int GetInt(string key, int defaultValue = 0) => values.GetValueOrDefault(key) is int i ? i : defaultValue;
-    public static bool HasKey(string key) => values.ContainsKey(key);
 
     public static void SetString(string key, string value)
     {

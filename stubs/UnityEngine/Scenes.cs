@@ -17,8 +17,7 @@ public struct Scene
 
 public enum LoadSceneMode
 {
-    Single,
-    Additive
+    Single
 }
 
 public static class SceneManager
