@@ -186,8 +186,9 @@ public class GameTests
         var (g, c, _, _) = m;
         var blue = GameObject.Find("BlueGoti1").GetComponent<Goti>();
         var yellow = GameObject.Find("YellowGoti1").GetComponent<Goti>();
-        bool ready() => blue._active && !GameObject.Find("Point" + blue._currLocation).GetComponent<Node>().safe
-            && !GameManager.gm.move && g.Show("YellowDice").Contains("not shown");
+        // Blue's goti stands on a plain point that holds it (two moves at once can leave a point unmarked).
+        bool ready() => blue._active && GameObject.Find("Point" + blue._currLocation).GetComponent<Node>() is var n
+            && !n.safe && n.tag_dice == 1 && !GameManager.gm.move && g.Show("YellowDice").Contains("not shown");
         var clock = Stopwatch.StartNew();
         while (!ready() && clock.Elapsed.TotalSeconds < 90)
         {
