@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using System.Net.Http;
 using Photon.Pun;
 using UnityEngine;
 using Xunit;
@@ -11,7 +10,6 @@ using Xunit;
 [Collection("game")]
 public class GameTests
 {
-    static readonly HttpClient Http = new HttpClient(new HttpClientHandler { UseProxy = false });
     readonly Servers s;
 
     public GameTests(Servers servers) => s = servers;
@@ -66,11 +64,7 @@ public class GameTests
 
     static string Q(string text) => "\"" + text + "\"";
 
-    string Coins(string user)
-    {
-        var form = new FormUrlEncodedContent(new Dictionary<string, string> { ["username"] = user });
-        return Http.PostAsync("http://127.0.0.1:" + s.ApiPort + "/loadcoins.php", form).Result.Content.ReadAsStringAsync().Result;
-    }
+    string Coins(string user) => s.Post("loadcoins.php", ("username", user));
 
     // Runs the in-process game about that many seconds of game time (faster than real time).
     static void Step(Game g, double seconds)

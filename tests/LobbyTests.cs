@@ -61,7 +61,7 @@ public class LobbyTests : GameTest
         var g = Start();
         string user = servers.NewUser();
         g.Login(user);
-        Post("newaddcoins.php", ("username", user), ("coins", "750"));
+        servers.Post("newaddcoins.php", ("username", user), ("coins", "750"));
         g.Run("press Info");
         Assert.Contains("LOADING..!!", g.Show("CoinsText"));
         g.UntilShows("CoinsText", "\"750\"");
@@ -79,7 +79,7 @@ public class LobbyTests : GameTest
         Assert.Contains("Processing..!!", g.Show("InfoText"));
         g.UntilShows("InfoText", "New Password Set..!");
         Assert.Contains("password string secret", File.ReadAllText(g.Prefs));
-        Assert.StartsWith("Found", Post("user_login.php", ("username", user), ("password", "secret"), ("version", "1.0")));
+        Assert.StartsWith("Found", servers.Post("user_login.php", ("username", user), ("password", "secret"), ("version", "1.0")));
     }
 
     [Fact]
@@ -91,7 +91,7 @@ public class LobbyTests : GameTest
         g.Run("press History");
         g.UntilShows("CHInfo", "NO DATA FOUND..!");
         g.Run("press History");
-        Post("newaddcoins.php", ("username", user), ("coins", "620"));
+        servers.Post("newaddcoins.php", ("username", user), ("coins", "620"));
         g.Run("press History");
         g.UntilShows("CHList", "CHItem(Clone)/Type \"WON\"");
         Assert.Contains("CHItem(Clone)/Amount \"120\"", g.Show("CHList"));

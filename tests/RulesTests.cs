@@ -4,7 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Reflection;
 using ExitGames.Client.Photon;
 using Photon.Pun;
@@ -27,14 +26,6 @@ public abstract class GameTest : IDisposable
     public void Dispose()
     {
         game?.Dispose();
-    }
-
-    // A form posted to a page of the web API, as the scripts post it; its answer.
-    protected string Post(string page, params (string, string)[] fields)
-    {
-        using var http = new HttpClient();
-        var form = new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)));
-        return http.PostAsync("http://127.0.0.1:" + servers.ApiPort + "/" + page, form).Result.Content.ReadAsStringAsync().Result;
     }
 
     // Logged in (so Networkmanager.nm exists), the gamescene loaded, and both players on the board, made by
@@ -259,6 +250,6 @@ public class RulesTests : GameTest
         g.Run("press Set");
         g.UntilShows("InfoText", "Error occured..!!");
         Assert.Contains("Set \"SET\" [button]", g.Show("ChangePasswordPanel"));
-        Assert.StartsWith("Found", Post("user_login.php", ("username", user), ("password", "pw"), ("version", "1.0")));
+        Assert.StartsWith("Found", servers.Post("user_login.php", ("username", user), ("password", "pw"), ("version", "1.0")));
     }
 }

@@ -2,10 +2,12 @@
 // frames) and game clients as host processes, driven by the commands that a user types.
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
 using Photon.Pun;
@@ -25,10 +27,12 @@ public sealed class Servers : IDisposable
     public readonly int ApiPort = FreePort(), PhotonPort = FreePort();
     int nextUser;
     readonly Process process;
+    readonly string users;
+    readonly HttpClient http = new HttpClient(new HttpClientHandler { UseProxy = false });
 
     public Servers()
     {
-        string users = Path.Combine(Path.GetTempPath(), "ludo-users-" + ApiPort + ".txt");
+        users = Path.Combine(Path.GetTempPath(), "ludo-users-" + ApiPort + ".txt");
         File.WriteAllLines(users, Enumerable.Range(1, 60).Select(i => "user" + i + ",pw,500"));
         process = Start("Servers.dll", "--api-port " + ApiPort + " --photon-port " + PhotonPort + " --users " + users, false);
         Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + ApiPort);
@@ -38,6 +42,13 @@ public sealed class Servers : IDisposable
 
     // A seeded account that no other test has used.
     public string NewUser() => "user" + Interlocked.Increment(ref nextUser);
+
+    // A form posted to a page of the web API, as the scripts post it; its answer.
+    public string Post(string page, params (string, string)[] fields)
+    {
+        var form = new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)));
+        return http.PostAsync("http://127.0.0.1:" + ApiPort + "/" + page, form).Result.Content.ReadAsStringAsync().Result;
+    }
 
     public Process Start(string dll, string arguments, bool input)
     {
@@ -61,6 +72,7 @@ public sealed class Servers : IDisposable
     public void Dispose()
     {
         process.Kill(true);
+        File.Delete(users);
     }
 
     static int FreePort()
