@@ -176,33 +176,33 @@ public class GameTests
     [Fact]
     public void Job13_ACutSendsTheGotiHomeOnBothScreensAndGivesAnExtraTurn()
     {
-        using var m = Match(false);
+        using var m = Match(true);
         var (g, c, _, _) = m;
         var blue = GameObject.Find("BlueGoti1").GetComponent<Goti>();
         var yellow = GameObject.Find("YellowGoti1").GetComponent<Goti>();
-        // Blue's goti stands on a plain point that holds it (two moves at once can leave a point unmarked).
-        bool ready() => blue._active && GameObject.Find("Point" + blue._currLocation).GetComponent<Node>() is var n
-            && !n.safe && n.tag_dice == 1 && !GameManager.gm.move && g.Show("YellowDice").Contains("not shown");
+        // Blue's 6 opens its goti 1 onto point 1, as a click would make it; the turn passes to yellow.
+        GameManager.gm.MoveGoti(blue.transform, 1, 6);
+        Networkmanager.nm.SendPlayerMovement(1, 6, 0);
+        // They play until yellow's goti 1 stands on a plain point that holds it, and the turn is blue's alone.
+        bool ready() => yellow._active && GameObject.Find("Point" + yellow._currLocation).GetComponent<Node>() is var n
+            && !n.safe && n.tag_dice == 2 && !GameManager.gm.move && g.Show("BlueDice").Contains("DiceSprite")
+            && c.Show("YellowDice").Contains("not shown");
         var clock = Stopwatch.StartNew();
         while (!ready() && clock.Elapsed.TotalSeconds < 90)
         {
-            Roll(c, "Blue");
-            Roll(g, "Yellow");
+            Roll(c, "Yellow");
+            Roll(g, "Blue");
         }
         Assert.True(ready());
-        if (!yellow._active)
-        {
-            // Yellow's 6 that opens its goti 1, as a click would make it.
-            GameManager.gm.MoveGoti(yellow.transform, 2, 6);
-            Networkmanager.nm.SendPlayerMovement(2, 6, 0);
-            Step(g, 6);
-        }
-        // Out of its turn, yellow's goti 1 lands on blue's goti 1.
-        int steps = (blue._currLocation - yellow._currLocation + 52) % 52;
-        GameManager.gm.MoveGoti(yellow.transform, 2, steps);
-        Networkmanager.nm.SendPlayerMovement(2, (byte)steps, 0);
-        g.Until(() => g.Show("BlueGoti1").Contains("at (5.5, 5.5)") && g.Show("YellowDice").Contains("DiceSprite"));
-        c.UntilShows("BlueGoti1", "at (-5.5, -5.5)", 10);
+        // Blue's goti 1 lands on yellow's.
+        int steps = (yellow._currLocation - blue._currLocation + 52) % 52;
+        GameManager.gm.MoveGoti(blue.transform, 1, steps);
+        Networkmanager.nm.SendPlayerMovement(1, (byte)steps, 0);
+        g.UntilShows("YellowGoti1", "at (5.5, 5.5)");
+        c.UntilShows("YellowGoti1", "at (-5.5, -5.5)", 10);
+        Step(g, 2);
+        Assert.Contains("DiceSprite", g.Show("BlueDice"));
+        Assert.Contains("not shown", c.Show("YellowDice"));
     }
 
     [Fact]
