@@ -1,5 +1,6 @@
-// Jobs 10-20 of ../shared/DESIGN.md: two players, one client in this process (Game, stepping the host's frames) and
-// one host process (Client), driven by the commands a user types, read from their screens.
+// Jobs 10-20 of the game (browse and join a challenge, up to reconnect and after the game): two players, one client
+// in this process (Game, stepping the host's frames) and one host process (Client), driven by the commands a user
+// types, read from their screens.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

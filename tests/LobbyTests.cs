@@ -1,4 +1,5 @@
-// Jobs 1-9 of ../shared/DESIGN.md, each through the login scene as the host builds it, in this process.
+// Jobs 1-9 of the game (log in up to create a challenge), each through the login scene as the host builds it, in
+// this process.
 using System.IO;
 using Photon.Pun;
 using UnityEngine;
