@@ -174,37 +174,32 @@ public class GameTests
         Assert.DoesNotContain("at (-1.0, -6.0)", c.Show("BlueGoti1"));
     }
 
-    // A match where blue (this process) has opened its goti 1 by a 6, as a click would, and both have played until
-    // yellow's goti 1 stands ahead of blue's on a plain point that holds it, the turn blue's alone, and it stays so while
-    // yellow's turn delays run out (after a 6 its dice hides, then shows again). The dice may take a game past that
-    // place (yellow going round ahead of blue): then another game.
+    // A match where blue (this process) has opened its goti 1 by a 6, as a click would, and passes its turns while
+    // yellow plays, until yellow's goti 1 stands ahead of blue's on a plain point that holds it, the turn blue's alone,
+    // and it stays so while yellow's turn delays run out (after a 6 its dice hides, then shows again).
     Two Chase(out Goti blue, out Goti yellow)
     {
-        for (int attempt = 1; ; attempt++)
+        var m = Match(true);
+        var (g, c, _, _) = m;
+        var b = GameObject.Find("BlueGoti1").GetComponent<Goti>();
+        var y = GameObject.Find("YellowGoti1").GetComponent<Goti>();
+        GameManager.gm.MoveGoti(b.transform, 1, 6);
+        Networkmanager.nm.SendPlayerMovement(1, 6, 0);
+        bool ready() => b._active && y._active && !GameManager.gm.move && !GameManager.gm.initTheGoti
+            && b._currLocation < y._currLocation
+            && GameObject.Find("Point" + y._currLocation).GetComponent<Node>() is var n && !n.safe && n.tag_dice == 2
+            && g.Show("BlueDice").Contains("DiceSprite") && c.Show("YellowDice").Contains("not shown");
+        for (var clock = Stopwatch.StartNew(); ; )
         {
-            var m = Match(true);
-            var (g, c, _, _) = m;
-            var b = GameObject.Find("BlueGoti1").GetComponent<Goti>();
-            var y = GameObject.Find("YellowGoti1").GetComponent<Goti>();
-            GameManager.gm.MoveGoti(b.transform, 1, 6);
-            Networkmanager.nm.SendPlayerMovement(1, 6, 0);
-            bool ready() => b._active && y._active && !GameManager.gm.move && !GameManager.gm.initTheGoti
-                && !b._homezone && !b._homePathZone && b._currLocation < y._currLocation
-                && GameObject.Find("Point" + y._currLocation).GetComponent<Node>() is var n && !n.safe && n.tag_dice == 2
-                && g.Show("BlueDice").Contains("DiceSprite") && c.Show("YellowDice").Contains("not shown");
-            for (var clock = Stopwatch.StartNew(); clock.Elapsed.TotalSeconds < 60;)
-            {
-                if (ready() && c.Run("wait 1.5") == "" && ready())
-                {
-                    (blue, yellow) = (b, y);
-                    return m;
-                }
-                Roll(c, "Yellow");
-                Roll(g, "Blue");
-            }
-            m.Dispose();
-            Assert.True(attempt < 3, "no game of three came to a cut");
+            Step(g, 1.5);
+            if (ready() && c.Run("wait 1.5") == "" && ready()) break;
+            Assert.True(clock.Elapsed.TotalSeconds < 90, "yellow's goti never stood on a plain point");
+            if (g.Show("BlueDice").Contains("DiceSprite")) b.transform.parent.GetComponent<PlayerInt>().TurnOver();
+            Step(g, 1);
+            Roll(c, "Yellow");
         }
+        (blue, yellow) = (b, y);
+        return m;
     }
 
     [Fact]
