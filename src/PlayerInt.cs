@@ -764,7 +764,7 @@ public class PlayerInt : MonoBehaviourPunCallbacks
             StartCoroutine(MyTurnOnly());
             StopCoroutine(TurnDelay());
         }
-        else
+        else if (enabled)
         {
           
             Networkmanager.nm.SendPlayerTurn((byte)player_tag);

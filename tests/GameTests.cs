@@ -165,7 +165,9 @@ public class GameTests
         }
         c.UntilShows("BlueGoti1", "at (-1.0, -6.0)", 10);
         g.UntilShows("BlueGoti1", "at (1.0, 6.0)", 10);
-        // The 6 kept the turn: blue rolls again and goti 1 moves on.
+        // The 6 kept the turn: yellow's dice stays hidden on yellow's screen, blue rolls again and goti 1 moves on.
+        Step(g, 3);
+        Assert.Contains("not shown", g.Show("YellowDice"));
         for (int i = 0; i < 20 && c.Show("BlueGoti1").Contains("at (-1.0, -6.0)"); i++)
         {
             Roll(c, "Blue");
@@ -175,8 +177,7 @@ public class GameTests
     }
 
     // A match where blue (this process) has opened its goti 1 by a 6, as a click would, and passes its turns while
-    // yellow plays, until yellow's goti 1 stands ahead of blue's on a plain point that holds it, the turn blue's alone,
-    // and it stays so while yellow's turn delays run out (after a 6 its dice hides, then shows again).
+    // yellow plays, until yellow's goti 1 stands ahead of blue's on a plain point that holds it, the turn blue's alone.
     Two Chase(out Goti blue, out Goti yellow)
     {
         var m = Match(true);
@@ -192,7 +193,7 @@ public class GameTests
         for (var clock = Stopwatch.StartNew(); ; )
         {
             Step(g, 1.5);
-            if (ready() && c.Run("wait 1.5") == "" && ready()) break;
+            if (ready()) break;
             Assert.True(clock.Elapsed.TotalSeconds < 90, "yellow's goti never stood on a plain point");
             if (g.Show("BlueDice").Contains("DiceSprite")) b.transform.parent.GetComponent<PlayerInt>().TurnOver();
             Step(g, 1);
