@@ -115,7 +115,6 @@ public class PlayerInt : MonoBehaviourPunCallbacks
 
                     Networkmanager.nm.loss = true;
                     // LOssing condition
-                    Networkmanager.nm.SendAutoMove((byte)player_tag, (byte)limitAutoMove);
                     GameUIManager.ui.IAmExhuast(player_tag);
 
 
@@ -265,7 +264,6 @@ public class PlayerInt : MonoBehaviourPunCallbacks
 
                     Networkmanager.nm.loss = true;
                     // LOssing condition
-                    Networkmanager.nm.SendAutoMove((byte)player_tag, (byte)limitAutoMove);
                     GameUIManager.ui.IAmExhuast(player_tag);
 
 

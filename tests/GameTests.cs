@@ -223,7 +223,7 @@ public class GameTests
     public void Job14_AnIdlePlayerIsRolledForAfterEachCountdownUntilExhaustedThenLosesAndTheOtherWins()
     {
         using var m = Match(true);
-        var (g, c, _, cu) = m;
+        var (g, c, gu, cu) = m;
         // This client (blue) never touches its dice; the other plays its turns. Its gotis are held in the home path, so
         // each roll made for it passes the turn: an auto roll of 6 with one goti out lights the gotis and waits for a
         // click, and no timer runs any more (a fault of PlayerInt.RollDice).
@@ -243,6 +243,8 @@ public class GameTests
         c.UntilShows("WonPanel", "WON 95c", 10);
         Assert.DoesNotContain("WonPanel", g.Show());
         Assert.Contains("LossPanel", g.Show());
+        c.Run("wait 2");
+        Assert.Equal("400", Coins(gu)); // the stake is taken once
     }
 
     [Fact]
