@@ -535,7 +535,7 @@ public class PlayerInt : MonoBehaviourPunCallbacks
                     return;
                 }
 
-            } else if (AutoCheck() > 1 && autoMoving == true)
+            } else if (AutoCheck() >= 1 && autoMoving == true)
             {
                 autoMoving = false;
                 byte l_id = 0;

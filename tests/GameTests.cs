@@ -225,8 +225,7 @@ public class GameTests
         using var m = Match(true);
         var (g, c, gu, cu) = m;
         // This client (blue) never touches its dice; the other plays its turns. Its gotis are held in the home path, so
-        // each roll made for it passes the turn: an auto roll of 6 with one goti out lights the gotis and waits for a
-        // click, and no timer runs any more (a fault of PlayerInt.RollDice).
+        // each roll made for it passes the turn.
         for (int i = 1; i <= 4; i++)
         {
             var goti = GameObject.Find("BlueGoti" + i).GetComponent<Goti>();

@@ -1,5 +1,6 @@
-// Job 21, and the rules that the jobs rest on: GameManager's moves, the create-challenge checks of LoginUIManager,
-// the room list rows of Networkmanager, the web API's answers that LoginManager and UserAPI branch on.
+// Job 21, and the rules that the jobs rest on: GameManager's moves, PlayerInt's roll for an idle player, the
+// create-challenge checks of LoginUIManager, the room list rows of Networkmanager, the web API's answers that
+// LoginManager and UserAPI branch on.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -157,6 +158,22 @@ public class RulesTests : GameTest
         Move(g, Goti("Blue", 1, 31), 4);
         Assert.Equal(2, Node(35).gotiesOn.Count);
         Assert.Equal(35, y1._currLocation);
+    }
+
+    [Fact]
+    public void AutoRoll_ASixWithOneGotiOutMovesIt()
+    {
+        var g = Board();
+        var blue = Find("BluePlayer(Clone)").GetComponent<PlayerInt>();
+        Find("YellowPlayer(Clone)").Find("YellowDice").gameObject.SetActive(false);
+        var b = Goti("Blue", 0, 10);
+        typeof(PlayerInt).GetField("no_6_occur", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(blue, 6); // the roll is a 6
+        Networkmanager.nm.gameStarted = true;
+        g.Frames(31); // the countdown runs out and the game rolls for the player
+        g.Until(() => !GameManager.gm.move, 5);
+        Assert.Equal(16, b._currLocation);
+        g.Frames(1.5f);
+        Assert.True(blue.turnCountDown); // the 6 keeps the turn, and its countdown runs again
     }
 
     [Fact]
