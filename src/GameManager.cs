@@ -250,7 +250,7 @@ public class GameManager : MonoBehaviour
                 if (newHomePathPos >= blueHomePoints.Length)
                 {
                     Debug.Log("PATH HOME: " + newHomePathPos);
-                    newHomePathPos = prevHomePathPos;
+                    newHomePathPos -= addPosition;
                     goti._nExtendedforHome = true;
                     goti._currLocation = newHomePathPos;
                     Debug.Log("NO NODE FOUND " + newHomePathPos);
@@ -266,7 +266,7 @@ public class GameManager : MonoBehaviour
             {
                 if (newHomePathPos >= yellowHomePoints.Length)
                 {
-                    newHomePathPos = prevHomePathPos;
+                    newHomePathPos -= addPosition;
                     goti._nExtendedforHome = true;
                     goti._currLocation = newHomePathPos;
                     Debug.Log("NO NODE FOUND " + newHomePathPos);
@@ -305,6 +305,13 @@ public class GameManager : MonoBehaviour
             {
                 newPos += points.Length;
                 goti._currLocation = newPos;
+            }
+            points[newPos].GetComponent<Node>().tag_dice = pt;
+            points[newPos].GetComponent<Node>().dice_trans = g;
+            if (points[newPos].GetComponent<Node>().safe)
+            {
+                points[newPos].GetComponent<Node>().gotiesOn.Add(g);
+                points[newPos].GetComponent<Node>().IncreasePlayer();
             }
             if (pt == 1)
             {

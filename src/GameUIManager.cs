@@ -217,7 +217,7 @@ public class GameUIManager : MonoBehaviour
     IEnumerator WinDelay(int playerWonCoins, int id, string lp)
     {
         yield return new WaitForSeconds(1f);
-        int value = PlayerPrefs.GetInt("currCoins") + wonCoinsHolder;
+        int value = PlayerPrefs.GetInt("currCoins") + playerWonCoins;
         woncoinsText.text = "WON " + playerWonCoins + "c";
         UserAPI.api.UpdatePlayerCoin(wonPlayerName, value, id, lp);
         StopCoroutine(WinDelay(0,0,""));

@@ -103,6 +103,7 @@ public class Networkmanager : MonoBehaviourPunCallbacks, IOnEventCallback
             else
             {
                 if (myName.Equals(roomList[i].Name.ToString().Split('_')[0])) continue;
+                if (roomNames.Exists(x => x.RoomName() == roomList[i].Name)) continue;
 
                 GameObject listItem = Instantiate(challengItemPrefab);
                 listItem.transform.SetParent(listHolder.transform, false);
@@ -183,14 +184,20 @@ public class Networkmanager : MonoBehaviourPunCallbacks, IOnEventCallback
         gotiChallenge = gotiC;
 
        if( PhotonNetwork.CreateRoom(LoginUIManager.loginUI.username + "_" + gotiChallenge + "_" + matchCoins, options) 
-            == true){
-
-
-            UserAPI.api.UpdateChallenge(LoginUIManager.loginUI.username, mp, gotiC, coins);
-        }else{
+            == false){
             LoginUIManager.loginUI.RoomCreateFailed();
         }
 
+    }
+
+    public override void OnCreatedRoom()
+    {
+        UserAPI.api.UpdateChallenge(LoginUIManager.loginUI.username, maxPlayers, gotiChallenge, matchCoins);
+    }
+
+    public override void OnCreateRoomFailed(short returnCode, string message)
+    {
+        LoginUIManager.loginUI.RoomCreateFailed();
     }
 
     public void JoinRoom(string n, int _c)

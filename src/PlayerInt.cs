@@ -349,6 +349,7 @@ public class PlayerInt : MonoBehaviourPunCallbacks
                 {
                     turnCountDown = false;
                     rollDice = false;
+                    autoMoving = false;
                     playTunrLimit = true;
                     turnCountDownLimit = 10f;
                     StartCoroutine(RollAnim());
@@ -764,7 +765,7 @@ public class PlayerInt : MonoBehaviourPunCallbacks
         }
         else if (enabled)
         {
-          
+            dice_6_index = 0;
             Networkmanager.nm.SendPlayerTurn((byte)player_tag);
         }
         StopCoroutine(TurnDelay());

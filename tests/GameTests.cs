@@ -238,7 +238,7 @@ public class GameTests
             Roll(c, "Yellow");
         }
         Assert.Contains("BluePlayer(Clone)/NetworkDice/DiceCanvas/AutoMoveText \"Auto Move: 0\"", c.Show());
-        g.Until(() => Coins(cu) == "600", 30);
+        g.Until(() => Coins(cu) == "595", 30);
         c.UntilShows("WonPanel", "WON 95c", 10);
         Assert.DoesNotContain("WonPanel", g.Show());
         Assert.Contains("LossPanel", g.Show());
@@ -256,7 +256,7 @@ public class GameTests
         c.UntilShows("LossPanel", "YOU LOST..!");
         Assert.DoesNotContain("LossPanel", g.Show());
         Assert.DoesNotContain("WonPanel", c.Show());
-        Assert.Equal("600", Coins(gu));
+        Assert.Equal("595", Coins(gu));
         Assert.Equal("400", Coins(cu));
     }
 
@@ -300,7 +300,7 @@ public class GameTests
         c.Kill();
         g.UntilShows("OtherSideIssue", "Other side has a network issue..!");
         g.UntilShows("WonPanel", "WON 95c");
-        Assert.Equal("600", Coins(gu));
+        Assert.Equal("595", Coins(gu));
         Assert.Equal("400", Coins(cu));
     }
 
@@ -326,7 +326,7 @@ public class GameTests
         c.UntilShows("LossPanel", "YOU LOST..!");
         g.Run("press Done");
         c.Run("press Menu");
-        g.UntilShows("CoinsText", Q("600"));
+        g.UntilShows("CoinsText", Q("595"));
         c.UntilShows("CoinsText", Q("400"));
         Assert.Contains("Challenges", g.Show());
     }

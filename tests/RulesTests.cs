@@ -1,4 +1,4 @@
-// Job 21, and the rules that the jobs rest on: GameManager's moves, PlayerInt's roll for an idle player, the
+// Job 21, and the rules that the jobs rest on: GameManager's moves, PlayerInt's rolls, the
 // create-challenge checks of LoginUIManager, the room list rows of Networkmanager, the web API's answers that
 // LoginManager and UserAPI branch on.
 using System;
@@ -109,11 +109,12 @@ public class RulesTests : GameTest
         Assert.Equal(1, b0._currLocation);
         Assert.Contains(b0.transform, Node(1).gotiesOn);
         Move(g, Goti("Blue", 1, 10), 2);
-        var b2 = Goti("Blue", 2, 8);
-        based = b2.transform.position;
+        var b2 = Goti("Blue", 2, 4);
+        Move(g, b2, 4, Find("Point8"));
         Move(g, b2, 4);
         Assert.Equal(8, b2._currLocation);
-        Assert.True(b2.transform.position == based);
+        Assert.True(b2.transform.position == Find("Point8").position);
+        Assert.True(Node(8).dice_trans == b2.transform); // the point that it stays on still holds it
     }
 
     [Fact]
@@ -131,6 +132,9 @@ public class RulesTests : GameTest
         Move(g, b, 5, path1); // 48 + 5: three to the zone's end at 51, two into the home path
         Assert.True(b._homePathZone);
         Assert.Equal(1, b._currLocation);
+        var b1 = Goti("Blue", 1, 3);
+        b1._homePathZone = true;
+        Move(g, b1, 1, Find("BlueHome4")); // another goti moves on the home path in between
         Move(g, b, 5); // past home: it stays
         Assert.Equal(1, b._currLocation);
         Assert.True(b.transform.position == path1.position);
@@ -167,13 +171,41 @@ public class RulesTests : GameTest
         var blue = Find("BluePlayer(Clone)").GetComponent<PlayerInt>();
         Find("YellowPlayer(Clone)").Find("YellowDice").gameObject.SetActive(false);
         var b = Goti("Blue", 0, 10);
-        typeof(PlayerInt).GetField("no_6_occur", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(blue, 6); // the roll is a 6
+        Field("no_6_occur").SetValue(blue, 6); // the roll is a 6
         Networkmanager.nm.gameStarted = true;
         g.Frames(31); // the countdown runs out and the game rolls for the player
         g.Until(() => !GameManager.gm.move, 5);
         Assert.Equal(16, b._currLocation);
         g.Frames(1.5f);
         Assert.True(blue.turnCountDown); // the 6 keeps the turn, and its countdown runs again
+    }
+
+    static FieldInfo Field(string name) => typeof(PlayerInt).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+
+    [Fact]
+    public void ManualRoll_AfterAnAutoMoveWaitsForAClick_ASixCountsAgainAfterTheTurnPassed()
+    {
+        var g = Board();
+        var blue = Find("BluePlayer(Clone)").GetComponent<PlayerInt>();
+        Find("YellowPlayer(Clone)").GetComponent<PlayerInt>().enabled = false;
+        var b = Goti("Blue", 0, 10);
+        Field("dice_6_index").SetValue(blue, 2); // after two sixes in a row the roll is not a 6
+        Networkmanager.nm.gameStarted = true;
+        g.Frames(31); // the countdown runs out, and the roll moves the one goti out
+        g.Until(() => !GameManager.gm.move, 5);
+        Field("dice_6_index").SetValue(blue, 2);
+        Field("d_output").SetValue(blue, 3);
+        blue.TurnOver(); // a 3 after two sixes passes the turn
+        g.Frames(1);
+        Networkmanager.nm.OnEvent(new EventData { Code = 1, CustomData = (byte)1 }); // blue's turn again
+        var b1 = Goti("Blue", 1, 30);
+        int at = b._currLocation;
+        Field("no_6_occur").SetValue(blue, 6);
+        g.Run("click BlueDice");
+        g.Frames(2);
+        Assert.Contains("dice6", g.Show("BlueDice"));
+        Assert.Equal(at, b._currLocation); // the player picks the goti
+        Assert.Equal(30, b1._currLocation);
     }
 
     [Fact]
@@ -206,7 +238,7 @@ public class RulesTests : GameTest
     }
 
     [Fact]
-    public void RoomList_RowsForOtherUsersRoomsOnly_RemovedWhenTheRoomGoes()
+    public void RoomList_OneRowPerOtherUsersRoom_RemovedWhenTheRoomGoes_AndATakenNameFailsUnposted()
     {
         string me = servers.NewUser(), other = servers.NewUser();
         using var mine = new Client(servers);
@@ -217,9 +249,16 @@ public class RulesTests : GameTest
         g.Run("press Challenges");
         CreateRoom(theirs, other);
         g.UntilShows("ListHolder", "ChallengeItem(Clone)/Name \"" + other + "\"");
+        PhotonNetwork.JoinLobby(); // the list comes again, with their room in it
+        System.Threading.Thread.Sleep(1000);
+        g.Frames(0.1f);
         Assert.Single(g.Show("ListHolder").Split('\n'), l => l.Contains("ChallengeItem(Clone)/Name"));
         theirs.Kill();
         g.Until(() => !g.Show("ListHolder").Contains("ChallengeItem"));
+        int posted = int.Parse(servers.Post("challengesapi.php", ("csb", me)));
+        foreach (string b in new[] { "Create", "MP2", "Coins1", "Goti1", "CreateRoom" }) g.Run("press " + b); // my room's name
+        g.UntilShows("InfoText", "FAILED");
+        Assert.Equal(posted + 1, int.Parse(servers.Post("challengesapi.php", ("csb", me)))); // no challenge in between
     }
 
     [Fact]

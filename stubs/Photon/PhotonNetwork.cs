@@ -285,13 +285,14 @@ namespace Photon.Pun
                         room.Players[actor] = actor == LocalPlayer.ActorNumber ? LocalPlayer : new Player(actor, (string)players[i + 1], false);
                     }
                     CurrentRoom = room;
+                    if (players.Length == 2) Call(t => t.OnCreatedRoom()); // alone in the room: this client made it
                     Call(t => t.OnJoinedRoom());
                     break;
                 case "joinfail":
                     Call(t => t.OnJoinRoomFailed((short)m[1], (string)m[2]));
                     break;
                 case "createfail":
-                    Debug.Log("PhotonNetwork.CreateRoom failed: " + m[2]);
+                    Call(t => t.OnCreateRoomFailed((short)m[1], (string)m[2]));
                     break;
                 case "leftroom":
                     leaving = false;

@@ -31,6 +31,8 @@ namespace Photon.Pun
         public virtual void OnConnectedToMaster() { }
         public virtual void OnJoinedLobby() { }
         public virtual void OnRoomListUpdate(List<RoomInfo> roomList) { }
+        public virtual void OnCreatedRoom() { }
+        public virtual void OnCreateRoomFailed(short returnCode, string message) { }
         public virtual void OnJoinedRoom() { }
         public virtual void OnJoinRoomFailed(short returnCode, string message) { }
         public virtual void OnPlayerEnteredRoom(Player newPlayer) { }
