@@ -39,6 +39,7 @@ public class LoginUIManager : MonoBehaviour
 
     [HideInInspector] public string username;
     [HideInInspector] public string currCoins;
+    string newPassword;
 
     [HideInInspector] public Transform nmHolder;
     /// <summary>
@@ -129,7 +130,8 @@ public class LoginUIManager : MonoBehaviour
         if(newPasswordText.text.Trim().Length > 0)
         {
             SetInfo("Processing..!!");
-            UserAPI.api.SetNewPassword(username,newPasswordText.text.Trim());
+            newPassword = newPasswordText.text.Trim();
+            UserAPI.api.SetNewPassword(username,newPassword);
             // Both buttons stay disabled until NewPasswordApiCallback runs, which stops the
             // request from being sent twice.
             changepasswordPanel.transform.GetChild(1).GetComponent<Button>().interactable = false;
@@ -142,9 +144,7 @@ public class LoginUIManager : MonoBehaviour
         if(r)
         {
             changepasswordPanel.SetActive(false);
-            // The input field is read again here, so it must not be edited between the request and
-            // the callback or the stored password will differ from the one sent.
-            PlayerPrefs.SetString("password",newPasswordText.text.Trim());
+            PlayerPrefs.SetString("password",newPassword);
             newPasswordText.text = "";
             SetInfo("New Password Set..!");
         }

@@ -45,7 +45,7 @@ public class Node : MonoBehaviour
         {
             if (gotiesOn[0] == null)  return; 
            
-            gotiesOn[0].localPosition = transform.position;
+            gotiesOn[0].position = transform.position;
             gotiesOn[0].localScale = new Vector3(0.25f, 0.25f, 1f);
 
         }

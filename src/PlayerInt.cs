@@ -502,7 +502,7 @@ public class PlayerInt : MonoBehaviourPunCallbacks
         {
             dice_6_index = 0;
             no_6_occur = 0;
-            d_output = UnityEngine.Random.Range(1, 5);
+            d_output = UnityEngine.Random.Range(1, 6);
         }
         
         ChangeDice();

@@ -44,7 +44,7 @@ public class PlayerSetup : MonoBehaviour
             }
             youText.SetActive(false);
             localDice.SetActive(false);
-            networknameText.text = pv.Owner.ToString();
+            networknameText.text = pv.Owner.NickName;
             networkDice.SetActive(true);
 
             // Setting them not mine!

@@ -29,7 +29,7 @@ public class UserAPI : MonoBehaviour
         UnityWebRequest w = UnityWebRequest.Post(loadCoinsURL, form);
         yield return w.SendWebRequest();
         string response = w.downloadHandler.text;
-        if (response.Contains(""))
+        if (int.TryParse(response, out _))
         {
             LoginUIManager.loginUI.SetCoinsText(response);
         }
@@ -125,9 +125,9 @@ public class UserAPI : MonoBehaviour
         UnityWebRequest w = UnityWebRequest.Post(challengeURL, form);
         yield return w.SendWebRequest();
         string response = w.downloadHandler.text;
-        if(!response.Contains("USER NOT FOUND") && !response.Contains("FAILED"))
+        if(!response.Contains("USER NOT FOUND") && !response.Contains("FAILED") && int.TryParse(response, out int index))
         {
-            Networkmanager.nm.enteredRoomIndex = int.Parse(response);
+            Networkmanager.nm.enteredRoomIndex = index;
         }
         w.Dispose();
     }

@@ -17,11 +17,6 @@ namespace Photon.Realtime
         public int ActorNumber { get; internal set; }
         public string NickName { get; internal set; }
         public bool IsLocal { get; }
-
-        public override string ToString()
-        {
-            return NickName;
-        }
     }
 
     public class RoomInfo
