@@ -212,10 +212,7 @@ public class GameManager : MonoBehaviour
             }
             else if (goti._homePathZone)
             {
-                if (newHomePathPos != prevHomePathPos)
-                {
-                    prevHomePathPos = newHomePathPos;
-                }
+                prevHomePathPos = goti._currLocation;
                 newHomePathPos = goti._currLocation += addPosition;
             }
 
@@ -250,7 +247,7 @@ public class GameManager : MonoBehaviour
                 if (newHomePathPos >= blueHomePoints.Length)
                 {
                     Debug.Log("PATH HOME: " + newHomePathPos);
-                    newHomePathPos -= addPosition;
+                    newHomePathPos = prevHomePathPos;
                     goti._nExtendedforHome = true;
                     goti._currLocation = newHomePathPos;
                     Debug.Log("NO NODE FOUND " + newHomePathPos);
@@ -266,7 +263,7 @@ public class GameManager : MonoBehaviour
             {
                 if (newHomePathPos >= yellowHomePoints.Length)
                 {
-                    newHomePathPos -= addPosition;
+                    newHomePathPos = prevHomePathPos;
                     goti._nExtendedforHome = true;
                     goti._currLocation = newHomePathPos;
                     Debug.Log("NO NODE FOUND " + newHomePathPos);
